@@ -44,6 +44,17 @@ namespace TileMapSystemCameraTests
       return this;
     }
 
+    /// <summary>
+    /// Holds an input for one frame, lets it go, then runs the frames after.
+    /// </summary>
+    public void Tap(Action<bool> hold, int framesAfter)
+    {
+      hold(true);
+      Frames(1);
+      hold(false);
+      Frames(framesAfter);
+    }
+
     public void Frames(int count)
     {
       for (var i = 0; i < count; i++)

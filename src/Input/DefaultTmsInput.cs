@@ -66,10 +66,13 @@ namespace TileMapSystemCamera.Input
         if (_clicked == 1) _clickTime = Time.time;
       }
 
-      // Stays true for the rest of the 0.3-second window, so centring may repeat on several
-      // frames.
+      // True once, on the second press within 0.3 seconds of the first: centring again on later
+      // frames would chase the ground point under the cursor as the camera moves.
       if (_clicked > 1 && Time.time - _clickTime < CLICK_DELAY)
+      {
+        _clicked = 0;
         return true;
+      }
 
       return false;
     }
