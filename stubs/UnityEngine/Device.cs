@@ -18,11 +18,14 @@ namespace UnityEngine
     public static int frameCount { get; set; }
   }
 
+  /// <summary>
+  /// A fixed screen size.
+  /// </summary>
   public static class Screen
   {
-    public static int width { get; set; } = 1920;
+    public static int width => 1920;
 
-    public static int height { get; set; } = 1080;
+    public static int height => 1080;
   }
 
   public enum KeyCode
