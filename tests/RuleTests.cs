@@ -1,5 +1,6 @@
 #region
 
+using System;
 using TileMapSystemCamera.Parameters;
 using UnityEngine;
 using Xunit;
@@ -61,8 +62,8 @@ namespace TileMapSystemCameraTests
         float lowest = float.MaxValue, highest = 0;
         rig.Tms.OnZoomChange += zoom =>
         {
-          lowest = Mathf.Clamp(lowest, 0, zoom);
-          highest = Mathf.Clamp(highest, zoom, float.MaxValue);
+          lowest = Math.Min(lowest, zoom);
+          highest = Math.Max(highest, zoom);
         };
         rig.At(10, 1025, 10).Frames(10);
 
