@@ -533,15 +533,15 @@ namespace TileMapSystemCamera
       var transformPosition = transform.position;
       // Only a horizontal change of at least 0.001 on x or z re-samples the altitude and raises
       // OnCameraMove.
-      var forceCallMove = Math.Abs(transformPosition.x - position.x) >= 0.001f;
-      var forceCallXMovement = Math.Abs(transformPosition.z - position.z) >= 0.001f;
+      var hasMovedX = Math.Abs(transformPosition.x - position.x) >= 0.001f;
+      var hasMovedZ = Math.Abs(transformPosition.z - position.z) >= 0.001f;
 
       // update position
       transform.position = position;
 
       UpdateXAxisRotation(); // angle is relative to the position
 
-      if ((forceCallMove || forceCallXMovement))
+      if (hasMovedX || hasMovedZ)
       {
         // Altitude is sampled under the camera itself, which sits offset from the rig, and falls
         // back to 0 when no provider is set.
