@@ -330,11 +330,11 @@ namespace TileMapSystemCamera
       // While BlockDragging is active, a middle-button drag still works.
       if (!_isDraggingEnable && !Input.IsHoldingMiddleButton()) return;
       
-      var dragOrigin = UnityCamera.ScreenToViewportPoint(Input.GetMousePosition());
+      var viewportMousePosition = UnityCamera.ScreenToViewportPoint(Input.GetMousePosition());
       if (Input.Clicked())
       {
         _worldDragOrigin = _mousePosition;
-        _viewportDragOrigin = dragOrigin;
+        _viewportDragOrigin = viewportMousePosition;
         _isDragging = true;
       }
 
@@ -344,7 +344,7 @@ namespace TileMapSystemCamera
       if (_isDragging)
       {
         var direction = _worldDragOrigin - _mousePosition;
-        if (_viewportDragOrigin != dragOrigin)
+        if (_viewportDragOrigin != viewportMousePosition)
           Translate(direction.normalized * (direction.magnitude * 0.5f));
       }
     }
