@@ -27,8 +27,8 @@ namespace TileMapSystemCamera
     private Transform _transform;
     private Transform _followedObject;
 
-    // screen relative data
-    private Vector3   _mousePosition;
+    // ground point under the mouse
+    private Vector3 _mouseWorldPosition;
 
     // rotating data
     private bool  _rotatingTowards;
@@ -93,7 +93,7 @@ namespace TileMapSystemCamera
     {
       // The world-space mouse point is computed once per frame, before any movement, and drag,
       // centring and pinch-to-mouse all work from it.
-      _mousePosition = GetMousePositionInWorldSpace();
+      _mouseWorldPosition = GetMousePositionInWorldSpace();
       HandleZoom ();
       HandleMovement ();
       HandleYAxisRotation ();
@@ -232,7 +232,7 @@ namespace TileMapSystemCamera
       {
         // Moves horizontally along the line from the mouse ground point to the camera, by the
         // height change, so the point under the cursor drifts less.
-        var direction = (position - _mousePosition).normalized;
+        var direction = (position - _mouseWorldPosition).normalized;
         var magnitude = newPosition.y - position.y;
         var alterationVector = direction * magnitude;
         newPosition.x += alterationVector.x;
@@ -321,7 +321,7 @@ namespace TileMapSystemCamera
     public void CenterOnMouse()
     {
       StopFollowingObject();
-      MoveTo(new Vector3(_mousePosition.x, Zoom, _mousePosition.z), false);
+      MoveTo(new Vector3(_mouseWorldPosition.x, Zoom, _mouseWorldPosition.z), false);
     }
 
     private void HandleDrag()
@@ -333,7 +333,7 @@ namespace TileMapSystemCamera
       var viewportMousePosition = UnityCamera.ScreenToViewportPoint(Input.GetMousePosition());
       if (Input.Clicked())
       {
-        _worldDragOrigin = _mousePosition;
+        _worldDragOrigin = _mouseWorldPosition;
         _viewportDragOrigin = viewportMousePosition;
         _isDragging = true;
       }
@@ -343,7 +343,7 @@ namespace TileMapSystemCamera
 
       if (_isDragging)
       {
-        var direction = _worldDragOrigin - _mousePosition;
+        var direction = _worldDragOrigin - _mouseWorldPosition;
         if (_viewportDragOrigin != viewportMousePosition)
           Translate(direction.normalized * (direction.magnitude * 0.5f));
       }
@@ -457,7 +457,7 @@ namespace TileMapSystemCamera
 
       // pinch to mouse if needed
       if (Mathf.Abs(originalRotation.eulerAngles.x - eulerRotation.x) > 0 && _pinchToMouse)
-        transform.position += _mousePosition - GetMousePositionInWorldSpace();
+        transform.position += _mouseWorldPosition - GetMousePositionInWorldSpace();
     }
 
     public void RotateYAxisTo(float angle)
