@@ -206,10 +206,10 @@ namespace TileMapSystemCamera
 
       _currentZoomDelta += delta * Parameters.ZoomAcceleration;
 
-      var normalizedZoomClamped = NormalizedZoom() + 1;
+      var normalizedZoomPlusOne = NormalizedZoom() + 1;
       // Squared, keeping the sign: two frames at +0.1 with acceleration 50 give 10, and 10*10 =
       // 100 units, times (normalized zoom + 1).
-      delta = _currentZoomDelta * Mathf.Abs(_currentZoomDelta) * normalizedZoomClamped;
+      delta = _currentZoomDelta * Mathf.Abs(_currentZoomDelta) * normalizedZoomPlusOne;
 
       IsMovingToCustomZoom = false;
       _yTarget = GetClampedY(_transform.position.y + delta);
@@ -250,8 +250,8 @@ namespace TileMapSystemCamera
     {
       // The +1 keeps the speed above zero at minimum zoom, where the normalized value is 0; it
       // ranges from 1 up to 4 times ZoomSpeed.
-      var normalizedZoomClamped = NormalizedZoom() + 1; // 0 is bad
-      return Parameters.ZoomSpeed * Time.deltaTime * (normalizedZoomClamped * normalizedZoomClamped);
+      var normalizedZoomPlusOne = NormalizedZoom() + 1; // 0 is bad
+      return Parameters.ZoomSpeed * Time.deltaTime * (normalizedZoomPlusOne * normalizedZoomPlusOne);
     }
 
     #endregion
