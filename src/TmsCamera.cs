@@ -61,8 +61,8 @@ namespace TileMapSystemCamera
     public event Action<float>   OnCameraRotate;
     public event Action<Vector3> OnCameraMove;
     
-    private bool _isDraggingEnable = true;
-    private bool _isAllDraggingEnable = true;
+    private bool _isDraggingEnabled = true;
+    private bool _isAllDraggingEnabled = true;
     
     #endregion
     
@@ -326,9 +326,9 @@ namespace TileMapSystemCamera
 
     private void HandleDrag()
     {
-      if (!_isAllDraggingEnable) return;
+      if (!_isAllDraggingEnabled) return;
       // While BlockDragging is active, a middle-button drag still works.
-      if (!_isDraggingEnable && !Input.IsHoldingMiddleButton()) return;
+      if (!_isDraggingEnabled && !Input.IsHoldingMiddleButton()) return;
       
       var viewportMousePosition = UnityCamera.ScreenToViewportPoint(Input.GetMousePosition());
       if (Input.Clicked())
@@ -351,24 +351,24 @@ namespace TileMapSystemCamera
 
     public void BlockDragging()
     {
-      _isDraggingEnable = false;
+      _isDraggingEnabled = false;
       _isDragging = false;
     }
 
     public void UnlockDragging()
     {
-      _isDraggingEnable = true;
+      _isDraggingEnabled = true;
     }
     
     public void BlockAllDragging()
     {
-      _isAllDraggingEnable = false;
+      _isAllDraggingEnabled = false;
       _isDragging = false;
     }
 
     public void UnlockAllDragging()
     {
-      _isAllDraggingEnable = true;
+      _isAllDraggingEnabled = true;
     }
     #endregion
 
