@@ -380,8 +380,7 @@ namespace TileMapSystemCamera
         return;
 
       // compute new position
-      var transform = _transform;
-      var currentPosition = transform.position;
+      var currentPosition = _transform.position;
       var destinationPosition = new Vector3(_xTarget, Zoom, _zTarget);
       // The step is the destination's distance from the world origin times the acceleration, not
       // the remaining distance, so it is 0 for a target at the origin.
@@ -400,8 +399,7 @@ namespace TileMapSystemCamera
 
     private void HandleYAxisRotation()
     {
-      var transform = _transform;
-      var originalRotation = transform.rotation;
+      var originalRotation = _transform.rotation;
       var eulerRotation = originalRotation.eulerAngles;
 
       var rotateDelta = Input.GetRotationDelta();
@@ -427,7 +425,7 @@ namespace TileMapSystemCamera
         OnCameraRotate?.Invoke(_yAxisRotation);
       }
 
-      transform.rotation = Quaternion.RotateTowards(originalRotation, newRotation, Parameters.RotationSpeed * Time.deltaTime);
+      _transform.rotation = Quaternion.RotateTowards(originalRotation, newRotation, Parameters.RotationSpeed * Time.deltaTime);
     }
 
     public void SetYAxisRotation(float yRot)
@@ -529,15 +527,14 @@ namespace TileMapSystemCamera
         OnZoomChange?.Invoke(position.y);
 
       // check movement
-      var transform = _transform;
-      var transformPosition = transform.position;
+      var transformPosition = _transform.position;
       // Only a horizontal change of at least 0.001 on x or z re-samples the altitude and raises
       // OnCameraMove.
       var hasMovedX = Math.Abs(transformPosition.x - position.x) >= 0.001f;
       var hasMovedZ = Math.Abs(transformPosition.z - position.z) >= 0.001f;
 
       // update position
-      transform.position = position;
+      _transform.position = position;
 
       UpdateXAxisRotation(); // angle is relative to the position
 
@@ -547,7 +544,7 @@ namespace TileMapSystemCamera
         // back to 0 when no provider is set.
         _altitude = AltitudeProvider?.GetAltitude(UnityCamera.transform.position) ?? 0F;
         
-        OnCameraMove?.Invoke(transform.position);
+        OnCameraMove?.Invoke(_transform.position);
       }
     }
     
