@@ -446,15 +446,15 @@ namespace TileMapSystemCamera
       var currentAngle = Mathf.Lerp(minAngle, maxAngle, Parameters.XAxisAngleCurve.Evaluate(NormalizedZoom()));
 
       var newRotation = Quaternion.Euler(currentAngle, eulerRotation.y, eulerRotation.z);
-      originalRotation = Quaternion.RotateTowards(originalRotation, newRotation, GetZoomSpeed());
-      unityCameraTransform.rotation = originalRotation;
+      var steppedRotation = Quaternion.RotateTowards(originalRotation, newRotation, GetZoomSpeed());
+      unityCameraTransform.rotation = steppedRotation;
 
       // compensate z-axis
       var newZ = Mathf.Tan((90 - currentAngle) * Mathf.Deg2Rad) * _transform.position.y;
       unityCameraTransform.localPosition = new Vector3(0, 0, -newZ);
 
       // pinch to mouse if needed
-      if (Mathf.Abs(originalRotation.eulerAngles.x - eulerRotation.x) > 0 && _pinchToMouse)
+      if (Mathf.Abs(steppedRotation.eulerAngles.x - eulerRotation.x) > 0 && _pinchToMouse)
         transform.position += _mouseWorldPosition - GetMousePositionInWorldSpace();
     }
 
