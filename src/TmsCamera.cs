@@ -474,8 +474,7 @@ namespace TileMapSystemCamera
       _pinchToMouse        = false;
       StopFollowingObject();
 
-      var newPosition = _transform.position;
-      newPosition += direction;
+      var newPosition = _transform.position + direction;
 
       if (direction.y != 0)
       {
@@ -585,9 +584,7 @@ namespace TileMapSystemCamera
 
     private float GetClampedY(float y)
     {
-      var max = GetMaxY();
-      var min = GetMinY();
-      return Mathf.Clamp(y, min, max);
+      return Mathf.Clamp(y, GetMinY(), GetMaxY());
     }
 
     private float GetMinY()
