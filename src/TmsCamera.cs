@@ -383,7 +383,7 @@ namespace TileMapSystemCamera
       var currentPosition = _transform.position;
       var destinationPosition = new Vector3(_xTarget, Zoom, _zTarget);
       // The step is the destination's distance from the world origin times the acceleration, not
-      // the remaining distance, so it is 0 for a target at the origin.
+      // the remaining distance; the destination keeps the current height, so the step is never 0.
       var newPosition = Vector3.MoveTowards(currentPosition, destinationPosition, 
         destinationPosition.magnitude * Parameters.MovingToTargetAcceleration);
 
